@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Sollalin.General;
+
+namespace Sollalin.CustomControls
+{
+    /// <summary>
+    /// Empty subclass, kept as its own type so it can be targeted separately.
+    /// </summary>
+    public class CustomEntry : Entry
+    {
+        public CustomEntry()
+        {
+
+        }
+        
+    }
+}

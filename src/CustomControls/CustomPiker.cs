@@ -1,0 +1,12 @@
+namespace Sollalin.CustomControls
+{
+    /// <summary>
+    /// Empty subclass, kept as its own type so it can be targeted separately.
+    /// </summary>
+    public class CustomPiker : Xamarin.Forms.Picker
+    {
+        public CustomPiker()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sollalin.Models
+{
+    /// <summary>
+    /// Carries no members.
+    /// </summary>
+    public class RequestModel
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Sollalin.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LoginViewADFS : ContentPage
+    {
+        public LoginViewADFS()
+        {
+            // Loads the controls from LoginViewADFS.xaml; without it the page stays empty.
+            InitializeComponent();
+        }
+    }
+}
