@@ -103,14 +103,14 @@ namespace Sollalin.CustomControls
             {
                 var description = Singleton<DataService>.Current.Contact.description;
                 if (await Singleton<MessagesService>.Current.ConfirmAsync(
-                        string.Format(AppResources.PhoneCallQuestion, number), description: description))
+                        string.Format(AppResources.PhoneCallQuestion, number), message: description))
                 {
-                    Singleton<PhoneCallService>.Current.MakeCall(number: number);
+                    Singleton<PhoneCallService>.Current.MakeCall(call_number: number);
                 }
             }
             else
             {
-                Singleton<MessagesService>.Current.ShowError(description: AppResources.ErrorPhoneCall);
+                Singleton<MessagesService>.Current.ShowError(message: AppResources.ErrorPhoneCall);
             }
         }
 

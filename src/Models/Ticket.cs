@@ -5,7 +5,6 @@ using Sollalin.General;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using Sollalin.Resources;
-using Sollalin.Renderers;
 
 namespace Sollalin.Models
 {

@@ -294,16 +294,16 @@ namespace Sollalin.ViewModels
 
             ticketGrid.RowDefinitions.Add(new RowDefinition
             {
-                Height = new GridLength(desired: 1, type: GridUnitType.Auto)
+                Height = new GridLength(value: 1, type: GridUnitType.Auto)
             });
 
             ticketGrid.ColumnDefinitions.Add(new ColumnDefinition
             {
-                Width = new GridLength(desired: 4, type: GridUnitType.Star)
+                Width = new GridLength(value: 4, type: GridUnitType.Star)
             });
             ticketGrid.ColumnDefinitions.Add(new ColumnDefinition
             {
-                Width = new GridLength(desired: 1, type: GridUnitType.Star)
+                Width = new GridLength(value: 1, type: GridUnitType.Star)
             });
 
             return ticketGrid;

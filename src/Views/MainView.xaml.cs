@@ -36,7 +36,7 @@ namespace Sollalin.Views
         private void InfoAndResultsButton_Clicked(object sender, EventArgs e)
         {
             var webView = new WebBrowserView();
-            webView.SetWebSource(Resources.AppResources.SollalinHomepage);
+            webView.SetWebSource(Sollalin.Resources.AppResources.SollalinHomepage);
             Services.Singleton<NavigationService>.Current.NativateToView(webView);
         }
 
@@ -96,14 +96,14 @@ namespace Sollalin.Views
 				string title = Services.Singleton<DataService>.Current.Contact.description;
 				// The confirmation text receives the service-desk number as {0} and the fixed
 				// alternative number as {1}.
-				string message = string.Format(Resources.AppResources.PhoneCallQuestion, phoneNumber, alternativePhoneNumber);
+				string message = string.Format(Sollalin.Resources.AppResources.PhoneCallQuestion, phoneNumber, alternativePhoneNumber);
 				if (await Services.Singleton<MessagesService>.Current.ConfirmAsync(message, title))
 				{
 					Services.Singleton<PhoneCallService>.Current.MakeCall(phoneNumber);
 				}
 			} else
 			{
-				Services.Singleton<MessagesService>.Current.ShowError(Resources.AppResources.ErrorPhoneCall);
+				Services.Singleton<MessagesService>.Current.ShowError(Sollalin.Resources.AppResources.ErrorPhoneCall);
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Sollalin.Views
                         // Clearing the token cache when the user-info lookup fails means the next
                         // login attempt does not reuse the same cached account.
                         Services.Singleton<ActiveDirectoryService>.Current.RemoveAllCache();
-                        await Services.Singleton<MessagesService>.Current.ShowErrorAsync(Resources.AppResources.LoginError);
+                        await Services.Singleton<MessagesService>.Current.ShowErrorAsync(Sollalin.Resources.AppResources.LoginError);
                     }
                     else
                     {
