@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Sollalin.Services;
+using TextPlatform;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sollalin.Tests
+{
+    /// <summary>
+    /// One server stand-in on a free port and one app started through host/'s own start, shared by
+    /// the tests of the "App" collection; each test begins signed out on a new App.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        public WebApplication Server { get; }
+        public string ApiUrl { get; }
+        public Terminal Terminal { get; }
+
+        public AppFixture()
+        {
+            Server = SollalinApi.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            Server.StartAsync().GetAwaiter().GetResult();
+            ApiUrl = Server.Urls.First() + "/";
+
+            var dataDir = Path.Combine(Path.GetTempPath(), "sollalin-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SOLLALIN_API_URL", ApiUrl);
+            Environment.SetEnvironmentVariable("SOLLALIN_DATA_DIR", dataDir);
+
+            Terminal = new Terminal(TextWriter.Null);
+            Host.Program.Start(Terminal);
+        }
+
+        /// <summary>
+        /// Signs out through the app's own logout and shows a new App, as a fresh start would.
+        /// </summary>
+        public string Restart()
+        {
+            DataService.BaseAddress = ApiUrl;
+            DataService.VirtualAgentDataUrl = null;
+            Terminal.Invoke(() => App.Instance.LogOut());
+            Terminal.WaitIdle();
+            Terminal.LoadApplication(() => new App());
+            return Terminal.Screen();
+        }
+
+        public string Run(params string[] commands)
+        {
+            return string.Concat(commands.Select(Terminal.Execute));
+        }
+
+        /// <summary>
+        /// The number that the current screen gives the element whose line contains the text.
+        /// </summary>
+        public string Number(string text)
+        {
+            var line = Terminal.Screen().Split('\n').First(l => l.StartsWith("[") && l.Contains(text));
+            return line.Substring(1, line.IndexOf(']') - 1);
+        }
+
+        public string Tap(string text) => Terminal.Execute("tap " + Number(text));
+
+        public string SignIn(string email)
+        {
+            Tap("LoginControl");
+            return Terminal.Execute(email) + Terminal.Execute("wait toolbar:");
+        }
+
+        public void Dispose()
+        {
+            Terminal.Dispose();
+            Server.StopAsync().GetAwaiter().GetResult();
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
