@@ -57,6 +57,7 @@ namespace Sollalin
             Singleton<GeolocalizationService>.Current.SetCultureInfo(CultureInfo.CurrentCulture.Name);
             MainView.Authenticated = false;
             ReportViewModel.ticketsType = new List<TicketType>();
+            TicketViewModel.Instance?.Tickets.Clear();
             _dialogService.HideLoading();
 			GoToMainView();
 

@@ -17,6 +17,7 @@ namespace Sollalin.Views
             var er = Sollalin.Resources.AppResources.Error;
             var iu = Sollalin.Resources.AppResources.InvalidLogin;
             var cancel = Sollalin.Resources.AppResources.Ok;
+            viewModel.DisplayInvalidLoginPrompt = () => DisplayAlert(er, iu, cancel);
 
             // Builds the form from the XAML.
             InitializeComponent();

@@ -22,7 +22,11 @@ namespace Acr.UserDialogs
 
         public Task AlertAsync(string message, string title = null, string okText = null)
         {
-            return OnUiThread(page => page.DisplayAlert(title, message, okText ?? DefaultOk).ContinueWith(_ => true));
+            return OnUiThread(async page =>
+            {
+                await page.DisplayAlert(title, message, okText ?? DefaultOk);
+                return true;
+            });
         }
 
         public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null)

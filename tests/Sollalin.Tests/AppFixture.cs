@@ -64,10 +64,19 @@ namespace Sollalin.Tests
 
         public string Tap(string text) => Terminal.Execute("tap " + Number(text));
 
+        /// <summary>
+        /// Answers the sign-in prompt and waits for the signed-in home, or for an alert.
+        /// </summary>
+        public string SignInAnswer(string email)
+        {
+            var answer = Terminal.Execute(email);
+            return answer.Contains("toolbar:") || answer.Contains("alert:") ? answer : answer + Terminal.Execute("wait toolbar:");
+        }
+
         public string SignIn(string email)
         {
             Tap("LoginControl");
-            return Terminal.Execute(email) + Terminal.Execute("wait toolbar:");
+            return SignInAnswer(email);
         }
 
         public void Dispose()
