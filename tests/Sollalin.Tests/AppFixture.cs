@@ -48,6 +48,23 @@ namespace Sollalin.Tests
             return Terminal.Screen();
         }
 
+        /// <summary>
+        /// Points the app at an agent that answers every message with no text.
+        /// </summary>
+        public void UseSilentAgent()
+        {
+            if (silentAgent == null)
+            {
+                silentAgent = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" });
+                silentAgent.MapPost("/", () => Microsoft.AspNetCore.Http.Results.Text("{\"output\":{\"generic\":[]}}", "application/json"));
+                silentAgent.StartAsync().GetAwaiter().GetResult();
+            }
+            DataService.VirtualAgentDataUrl = silentAgent.Urls.First() + "/";
+            DataService.VirtualAgentDataToken = "any";
+        }
+
+        WebApplication silentAgent;
+
         public string Run(params string[] commands)
         {
             return string.Concat(commands.Select(Terminal.Execute));
@@ -82,6 +99,7 @@ namespace Sollalin.Tests
         public void Dispose()
         {
             Terminal.Dispose();
+            silentAgent?.StopAsync().GetAwaiter().GetResult();
             Server.StopAsync().GetAwaiter().GetResult();
         }
     }
