@@ -131,9 +131,14 @@ namespace TextPlatform
         /// dialog waits for an answer, it waits for a longer quiet time, so their continuations
         /// land first. 20 s at most.
         /// </summary>
-        public void WaitIdle(int settleMs, Func<bool> dialogPending)
+        /// <summary>Returns once nothing has been posted for settleMs (1.2 s while an async void handler runs),
+        /// or once what the terminal would print (snapshot, taken off the UI thread) has stayed the same for 1.5 s,
+        /// as a page that polls on a timer never goes quiet; 20 s at most.</summary>
+        public void WaitIdle(int settleMs, Func<bool> dialogPending, Func<string> snapshot)
         {
             var deadline = _clock.ElapsedMilliseconds + 20000;
+            string seen = null;
+            long seenSince = 0, nextLook = _clock.ElapsedMilliseconds + 300;
             while (_clock.ElapsedMilliseconds < deadline)
             {
                 long quiet;
@@ -145,6 +150,13 @@ namespace TextPlatform
                 var need = settleMs;
                 if (AsyncVoidOperations > 0 && !dialogPending()) need = Math.Max(settleMs, 1200);
                 if (quiet >= need) return;
+                if (_clock.ElapsedMilliseconds >= nextLook)
+                {
+                    var now = snapshot();
+                    if (now != seen) { seen = now; seenSince = _clock.ElapsedMilliseconds; }
+                    else if (_clock.ElapsedMilliseconds - seenSince >= 1500) return;
+                    nextLook = _clock.ElapsedMilliseconds + 150;
+                }
                 Thread.Sleep(15);
             }
         }

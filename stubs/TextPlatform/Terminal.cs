@@ -93,7 +93,8 @@ namespace TextPlatform
 
         public void Invoke(Action action) => _ui.Invoke(action);
         public T Invoke<T>(Func<T> func) { T result = default; _ui.Invoke(() => result = func()); return result; }
-        public void WaitIdle(int settleMs = 300) => _ui.WaitIdle(settleMs, () => { lock (_dialogs) return _dialogs.Count > 0; });
+        public void WaitIdle(int settleMs = 300) => _ui.WaitIdle(settleMs, () => { lock (_dialogs) return _dialogs.Count > 0; },
+            () => _out.Captured + Invoke(() => ScreenWriter.Take(Chain(), Pending()).Text));
 
         /// <summary>The shown page: the top of the modal stack or MainPage, through navigation pages.</summary>
         public Page CurrentPage => Invoke(() => Chain().LastOrDefault());
