@@ -33,7 +33,13 @@ namespace Sollalin.Tests
 
             Terminal = new Terminal(TextWriter.Null);
             Host.Program.Start(Terminal);
+            StartScreen = Terminal.Screen();
         }
+
+        /// <summary>
+        /// The screen right after host/'s start, on a new data folder.
+        /// </summary>
+        public string StartScreen { get; }
 
         /// <summary>
         /// Signs out through the app's own logout and shows a new App, as a fresh start would.

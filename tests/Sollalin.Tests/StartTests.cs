@@ -15,7 +15,7 @@ namespace Sollalin.Tests
         [Fact]
         public void HostStartShowsTheSignedOutHome()
         {
-            var screen = app.Restart();
+            var screen = app.StartScreen;
 
             Assert.StartsWith("== MainView", screen);
             Assert.Contains("Info and results", screen);
