@@ -41,8 +41,11 @@ namespace Sollalin.Tests
             Assert.Contains("How many: 1", form);
             Assert.Contains("Urgency: Medium {Low / Medium / High}", form);
 
+            var footer = ((Views.TicketCreationView)app.Terminal.CurrentPage)._vm.FooterControl;
+            Assert.Equal(General.Constants.Celestito, app.Terminal.Invoke(() => footer.ReportBtnColor));
             Assert.Contains("alert: Error | Please fill in every field marked with *.", app.Tap("Create request"));
             app.Run("ok", "type " + app.Number("Summary of the request") + " A \"quiet\" keyboard", "pick " + app.Number("Choose the equipment") + " Keyboard");
+            Assert.Equal(General.Constants.BackgroundButtonColor, app.Terminal.Invoke(() => footer.ReportBtnColor));
 
             var created = app.Tap("Create request");
             var number = System.Text.RegularExpressions.Regex.Match(created, @"Request (REQ\d+) created\.").Groups[1].Value;
