@@ -38,9 +38,7 @@ namespace Sollalin.ViewModels
         /// </summary>
         public async void RefreshPage()
         {
-            IsLoading = true;
             List<Ticket> tickets = await Singleton<DataService>.Current.GetAllTickets(0, 50, "9");
-            IsLoading = false;
             if (tickets == null)
                 return;
 
