@@ -51,6 +51,9 @@ namespace Sollalin.Tests
             Terminal.Invoke(() => App.Instance.LogOut());
             Terminal.WaitIdle();
             Terminal.LoadApplication(() => new App());
+            // MainView fetches the agent's address in the background when it has none; waiting for
+            // it keeps that fetch from overwriting the address a test sets afterwards.
+            System.Threading.SpinWait.SpinUntil(() => DataService.VirtualAgentDataUrl != null, TimeSpan.FromSeconds(20));
             return Terminal.Screen();
         }
 
