@@ -19,7 +19,18 @@ namespace Sollalin.CustomControls {
 			ContactusBtn.Clicked += OnContactUs;
 			ReportBtn.Clicked += OnReportBtn;
 			ReportViewButton.Clicked += TriggerTapOkButtonEvent;
-			Footer.OnCheckboxTapEvent += SetEnableDisableOkButton;
+			// The static event holds this footer only weakly, so a page that is gone can be freed;
+			// its handler then takes itself off at the next event.
+			var footer = new WeakReference<Footer>(this);
+			OnCheckboxTap handler = null;
+			handler = (source, enabled) =>
+			{
+				if (footer.TryGetTarget(out var target))
+					target.SetEnableDisableOkButton(source, enabled);
+				else
+					Footer.OnCheckboxTapEvent -= handler;
+			};
+			Footer.OnCheckboxTapEvent += handler;
 		}
 
 		void SetEnableDisableOkButton(
@@ -105,8 +116,7 @@ namespace Sollalin.CustomControls {
 			{
 				ReportBtn.IsVisible = false;
 			}
-			GridInstance.RowDefinitions[0].Height = ReportBtnVisible ? _reportRowHeight : 0;
-			GridInstance.RowDefinitions[0].Height = TicketTypeButtonVisible ? _reportRowHeight : 0;
+			GridInstance.RowDefinitions[0].Height = ReportBtnVisible || TicketTypeButtonVisible ? _reportRowHeight : 0;
 		}
 
 		public async Task GetContact()

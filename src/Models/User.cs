@@ -51,9 +51,11 @@ namespace Sollalin.Models
                             // check runs again on the next read.
                             if (splitted != null && splitted.Length > 1)
                             {
+                                // Decoded here, so invalid data falls back to the profile image below.
+                                var bytes = Convert.FromBase64String(splitted[1]);
                                 avatarImage = ImageSource.FromStream(() =>
                                 {
-                                    var stream = new System.IO.MemoryStream(Convert.FromBase64String(splitted[1]));
+                                    var stream = new System.IO.MemoryStream(bytes);
                                     return stream;
                                 });
                             }

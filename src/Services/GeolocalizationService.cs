@@ -35,10 +35,11 @@ namespace Sollalin.Services
 
         public void SetDefaultCultureInfo()
         {
+            // Forgets the culture chosen through SetCultureInfo, so the platform's is read again.
+            ci = null;
             TranslateExtension.Current.SetDefaultCultureInfo();
 
-            // Sends the cached culture, which may still be null if GetCurrentCultureInfo was never
-            // called.
+            // Sends the culture that TranslateExtension has just read again from the platform.
             DataService.Current.AddLanguageHeader(ci);
         }
 

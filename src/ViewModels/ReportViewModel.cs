@@ -129,9 +129,9 @@ namespace Sollalin.ViewModels
 
         private async Task SetButtonsTickets(StackLayout layout)
         {
-            // Rows are rebuilt from scratch, but checkboxList is not cleared, so it still holds
-            // checkboxes from earlier builds.
+            // Rows and their checkboxes are rebuilt from scratch.
             layout.Children.Clear();
+            checkboxList.Clear();
             if (ticketsType == null || ticketsType.Count == 0)
             {
                 ticketsType = await Singleton<DataService>.Current.GetTicketsType();

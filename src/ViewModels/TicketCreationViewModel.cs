@@ -46,8 +46,8 @@ namespace Sollalin.ViewModels {
 			}
 			
 			var stack = contentStack.Children;
-			// The body is built by hand as a JSON object; every pair is followed by ", ", so the
-			// result ends with a trailing comma before the closing brace.
+			// The body is built by hand as a JSON object; every pair is followed by ", ", and the
+			// last separator is trimmed before the closing brace.
 			string body = "{ ";
 
 			foreach (var i in stack)
@@ -73,7 +73,7 @@ namespace Sollalin.ViewModels {
 					{
 						var p = (Picker)i;
 						body += JsonConvert.ToString(p.BindingContext.ToString()) + " : " + JsonConvert.ToString(p.SelectedItem?.ToString()) + ", ";
-						if (i.ClassId == "PickerRequired" && p.SelectedItem == null)
+						if (i.ClassId == "PickerRequired" && p.SelectedItem == null && p.IsVisible)
 						{
 							validForm = false;
 						}
@@ -81,7 +81,7 @@ namespace Sollalin.ViewModels {
 
 				}
 			}
-			body += "}";
+			body = body.TrimEnd(',', ' ') + " }";
 
 			if (!validForm)
 			{

@@ -102,7 +102,11 @@ namespace Sollalin.ViewModels
             await CreateTextToSpeechSettings();
             // Cancel may have run while the speech settings were loading; in that case the session
             // must not start.
-            if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) return;
+            if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested)
+            {
+                ResetStartingViewModelVar();
+                return;
+            }
 
             // Executa a animacao inicial durante o loading
             this.soundWaveControl.StartAnimationWaves(0f);
@@ -143,6 +147,8 @@ namespace Sollalin.ViewModels
         private async void StartSpeech()
         {
             listening = true;
+            // This turn keeps the token source of its own session, which a later session replaces.
+            var sessionTokenSource = cancellationTokenSource;
             UpdateAmplitudeUser();
             string voiceResult;
             // Empty results are retried while the microphone stays on, so silence does not hand
@@ -150,7 +156,7 @@ namespace Sollalin.ViewModels
             do
             {
                 voiceResult = await Singleton<VirtualAgentService>.Current.StartSpeechToText(AppResources.LanguageCode);
-                if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) return;
+                if (sessionTokenSource != null && sessionTokenSource.IsCancellationRequested) return;
             } while (string.IsNullOrEmpty(voiceResult) && micIsOn);
             
             // The phase is checked again because the phase can change while recognition is
@@ -165,13 +171,15 @@ namespace Sollalin.ViewModels
         private async void StartAgentPhase(string userSpeech)
         {
             currentPhase = AgentPhase.AgentSpeaking;
+            // This turn keeps the token source of its own session, which a later session replaces.
+            var sessionTokenSource = cancellationTokenSource;
 
             IsLoading = true;
             // The token is read without a null check, so SetVariables must have created the token
             // source first.
-            var response = await Singleton<DataService>.Current.PostMessageToVirtualAgent(userSpeech, cancellationTokenSource.Token);
+            var response = await Singleton<DataService>.Current.PostMessageToVirtualAgent(userSpeech, sessionTokenSource.Token);
             IsLoading = false;
-            if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) return;
+            if (sessionTokenSource != null && sessionTokenSource.IsCancellationRequested) return;
 
             // With no response the agent does not speak, and the turn goes straight back to the
             // user.
@@ -223,7 +231,7 @@ namespace Sollalin.ViewModels
             StopSpeech();
             // Valores default de pitch e velocidade da voz
             await CreateTextToSpeechSettings();
-            if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) return;
+            if (sessionTokenSource != null && sessionTokenSource.IsCancellationRequested) return;
 
             agentSpeaking = true;
             UpdateAmplitudeAgent();
@@ -235,14 +243,14 @@ namespace Sollalin.ViewModels
                 {
                     if (!string.IsNullOrEmpty(item))
                     {
-                        await Singleton<VirtualAgentService>.Current.TextToSpeech(item, settings, cancellationTokenSource.Token);
+                        await Singleton<VirtualAgentService>.Current.TextToSpeech(item, settings, sessionTokenSource.Token);
                     }
                 }
             }
             // Cleared before the cancel check so the agent wave loop ends even when the session
             // has been cancelled.
             agentSpeaking = false;
-            if (cancellationTokenSource != null && cancellationTokenSource.IsCancellationRequested) return;
+            if (sessionTokenSource != null && sessionTokenSource.IsCancellationRequested) return;
 
             StartUserPhase();
         }

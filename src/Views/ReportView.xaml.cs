@@ -36,6 +36,7 @@ namespace Sollalin.Views
             // Unchecking the footer box and clearing the chosen type makes the next visit start
             // with nothing selected.
             Footer.TriggerOnCheckboxTapEvent(this, false);
+            Footer.OnTapOkButtonTriggered -= _reportViewModel.HandleOkButton;
             _reportViewModel.CurrentTicketType = null;
         }
 

@@ -19,6 +19,8 @@ namespace Sollalin.Views
             browser.Source = "https://pm.portal.example/pmuser";
             browser.HeightRequest = 1000;
             browser.WidthRequest = 1000;
+            browser.Navigating += OnNavigating;
+            browser.Navigated += OnNavigated;
 
             Content = browser;
 

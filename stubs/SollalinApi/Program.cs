@@ -203,7 +203,7 @@ namespace SollalinApi
                 var form = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 try
                 {
-                    using var doc = JsonDocument.Parse(body, new JsonDocumentOptions { AllowTrailingCommas = true });
+                    using var doc = JsonDocument.Parse(body);
                     if (doc.RootElement.ValueKind != JsonValueKind.Object) return Results.BadRequest("the form must be a JSON object");
                     foreach (var p in doc.RootElement.EnumerateObject())
                         form[p.Name] = p.Value.ValueKind switch

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using Sollalin.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Sollalin.Tests
@@ -53,6 +56,19 @@ namespace Sollalin.Tests
             Assert.Contains("== MainView", app.Run("back"));
 
             Assert.Contains("web: https://pm.portal.example/pmuser", app.Tap("Forgot your password?"));
+
+            // The platform's browser reports the page loading, then loaded.
+            var browser = (WebView)((ContentPage)app.Terminal.CurrentPage).Content;
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            app.Terminal.Invoke(() =>
+            {
+                browser.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://pm.portal.example/pmuser"));
+                browser.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, null, "https://pm.portal.example/pmuser", WebNavigationResult.Success));
+            });
+            Console.SetOut(console);
+            Assert.Equal(new[] { "loading", "loading done" }, printed.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Fact]

@@ -71,6 +71,11 @@ namespace Sollalin.Tests
             Assert.Contains("Unit in Brazil", app.Run("pick " + region + " br"));
 
             app.Run("back");
+            // Back on the categories, one OK tap runs this page's OK action once.
+            var report = (Views.ReportView)app.Terminal.CurrentPage;
+            var viewModel = typeof(Views.ReportView).GetField("_reportViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(report);
+            var okHandlers = (System.Delegate)typeof(Footer).GetField("OnTapOkButtonTriggered", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Single(okHandlers.GetInvocationList(), h => h.Target == viewModel);
             var again = app.Run("back") + app.Tap("CreateTicketImageButton");
             Assert.Contains("( ) Building access", again);
             Assert.DoesNotContain("(x)", again);
@@ -121,6 +126,54 @@ namespace Sollalin.Tests
                 entry.Text = "x";
                 Assert.True(vm.CheckCurrentTicket());
             });
+        }
+
+        [Fact]
+        public void HiddenUnitsPickerIsNotRequired()
+        {
+            var type = new TicketType
+            {
+                config_id = "4",
+                config_api = "tickets",
+                config_input = new List<Config_Input>
+                {
+                    new Config_Input { name = "select_region", display_name = "region", mandatory = true, values = new[] { "br", "us" } },
+                    new Config_Input { name = "unidades_sollalin", display_name = "unit", mandatory = true, values = new[] { "a", "b" } }
+                }
+            };
+            app.Terminal.Invoke(() =>
+            {
+                var vm = new TicketCreationViewModel(type) { contentStack = new StackLayout(), FooterControl = new FooterControlForTicket() };
+                vm.createContent();
+                var region = vm.contentStack.Children.OfType<Picker>().First(p => p.StyleId == "select_region");
+
+                region.SelectedItem = "us";
+                Assert.True(vm.CheckCurrentTicket());
+                region.SelectedItem = "br";
+                Assert.False(vm.CheckCurrentTicket());
+            });
+        }
+
+        [Fact]
+        public void LeftCategoriesPageIsFreed()
+        {
+            app.SignIn("john.miller@sollalin.example");
+            var page = OpenAndLeaveCategories();
+
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            System.GC.Collect();
+
+            Assert.False(page.TryGetTarget(out _));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        System.WeakReference<Page> OpenAndLeaveCategories()
+        {
+            app.Tap("CreateTicketImageButton");
+            var page = new System.WeakReference<Page>(app.Terminal.CurrentPage);
+            app.Run("back");
+            return page;
         }
 
         [Theory]

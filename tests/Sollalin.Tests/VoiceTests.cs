@@ -1,4 +1,8 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using Sollalin.Services;
 using Sollalin.ViewModels;
 using Xunit;
 
@@ -63,6 +67,30 @@ namespace Sollalin.Tests
             app.SignIn("ana.souza@sollalin.example");
 
             Assert.Contains("speak [pt-BR]: Olá, Ana Souza!", OpenVoice());
+        }
+
+        [Fact]
+        public void ReturningStopsTheLeftSessionsListening()
+        {
+            Assert.Contains("microphone: listening", OpenVoice());
+            Thread.Sleep(1500);
+
+            // An agent that takes the message and never answers, so the new session waits for it.
+            var silentServer = new TcpListener(IPAddress.Loopback, 0);
+            silentServer.Start();
+            try
+            {
+                DataService.VirtualAgentDataUrl = "http://" + silentServer.LocalEndpoint + "/";
+                var page = app.Terminal.CurrentPage;
+                app.Terminal.Invoke(() => { page.SendDisappearing(); page.SendAppearing(); });
+
+                Assert.Contains("microphone: not listening", app.Run("say hello"));
+                app.Run("back");
+            }
+            finally
+            {
+                silentServer.Stop();
+            }
         }
 
         [Fact]
