@@ -65,7 +65,7 @@ namespace Sollalin.ViewModels
 
         /// <summary>
         /// Guarded by startingViewModel so a second call while this one is still running returns at
-        /// once; the flag is only released one second after startup.
+        /// once; the flag is released one second after startup, or after a start that Cancel stopped.
         /// </summary>
         public async void SetVariables(Page page, SoundWaveControl soundWaveControl, bool isOn)
         {
